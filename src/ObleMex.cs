@@ -471,8 +471,9 @@ public class ObleMex
 						foreach (string str in sArray)
 						{
 							// With RemoveEmptyEntries, a pair with an empty value such as
-							// "notes&=" splits to one element. Indexing [1] then throws
-							// IndexOutOfRangeException.
+							// "notes&=" splits to one element. It is skipped, so its field stays
+							// unset.
+							if (str.Split(new string[1]{"&="}, StringSplitOptions.RemoveEmptyEntries).Length < 2) continue;
 							string sArrayArg = str.Split(new string[1]{"&="}, StringSplitOptions.RemoveEmptyEntries)[0];
 							// Keys are lower-cased, so "Description" and "FTPAddress" as sent by
 							// queueFile still match.
