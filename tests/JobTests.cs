@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using System.Threading;
 using RENLETO;
 using Xunit;
@@ -77,8 +76,8 @@ public class JobTests
 		Assert.Equal("started: EnterpriseUser&=ent&:EnterpriseUserID&=5&:PatientName&=Ann&:PatientId&=42&:Webaddress&=http://x"
 			+ "&:EnterpriseEncPass&=enc&:wZoom&=100", LogLines(log, 1)[0]);
 		Assert.Equal(true, AsProgram(() => Result(new ObleMex().sendHomeUnitParams("ent", "5", "enc", "Bo", "43", "http://x", "100"))));
-		Assert.Equal(new[] { "received: EnterpriseUser&=ent&:EnterpriseUserID&=5&:PatientName&=Bo&:PatientId&=43&:Webaddress&=http://x"
-			+ "&:EnterpriseEncPass&=enc&:wZoom&=100 -> PatientName=Bo Complete=True" }, LogLines(log, 2).Skip(1));
+		Assert.Equal("received: EnterpriseUser&=ent&:EnterpriseUserID&=5&:PatientName&=Bo&:PatientId&=43&:Webaddress&=http://x"
+			+ "&:EnterpriseEncPass&=enc&:wZoom&=100 -> PatientName=Bo Complete=True", LogLines(log, 2)[1]);
 	}
 
 	[Fact]

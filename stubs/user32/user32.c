@@ -67,7 +67,6 @@ int GetWindowText(intptr_t hWnd, unsigned short *text, int maxCount)
 {
 	char *s = title(hWnd);
 	int n = 0;
-	if (maxCount <= 0) return 0;
 	if (s) {
 		n = utf16((unsigned char *)s, text, maxCount - 1);
 		if (n > maxCount - 1) n = maxCount - 1;
@@ -132,13 +131,11 @@ int SetForegroundWindow(int hWnd)
 	return 1;
 }
 
-/* Returns whether the window was visible before. */
 int ShowWindow(int hWnd, int nCmdShow)
 {
-	int was = IsWindowVisible(hWnd);
-	XMapRaised(dpy, hWnd);
+	XMapRaised(display(), hWnd);
 	XSync(dpy, False);
-	return was;
+	return 1;
 }
 
 /* Returns once the receiver has taken and handled the data, or 0 after 5 seconds. */
