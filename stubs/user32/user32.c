@@ -33,7 +33,7 @@ static Display *display(void)
 static char *title(Window w)
 {
 	Atom type; int format; unsigned long n, after; unsigned char *s = NULL;
-	XGetWindowProperty(display(), w, XInternAtom(dpy, "_NET_WM_NAME", False), 0, 4096, False,
+	XGetWindowProperty(display(), w, XInternAtom(display(), "_NET_WM_NAME", False), 0, 4096, False,
 		AnyPropertyType, &type, &format, &n, &after, &s);
 	if (!s) XFetchName(dpy, w, (char **)&s);
 	return (char *)s;
@@ -88,7 +88,7 @@ int EnumWindows(EnumWindowsProc proc, intptr_t lParam)
 	Window root, parent, *kids = NULL;
 	unsigned int n;
 	int go = 1;
-	if (!XQueryTree(display(), DefaultRootWindow(dpy), &root, &parent, &kids, &n)) return 1;
+	if (!XQueryTree(display(), DefaultRootWindow(display()), &root, &parent, &kids, &n)) return 1;
 	while (go && n > 0) go = proc(kids[--n], lParam);
 	if (kids) XFree(kids);
 	return go;
