@@ -271,6 +271,7 @@ public class ObleMex
 				} catch (Exception)
 				{
 				}
+				p.Dispose();
 			} 
 
 			// Waits for the window at most 5 times, one second apart, then makes one last lookup.
@@ -316,6 +317,7 @@ public class ObleMex
 				} catch (Exception)
 				{
 				}
+				p.Dispose();
 			}
 		    
 			int i = 0;
@@ -356,6 +358,7 @@ public class ObleMex
 				} catch (Exception)
 				{
 				}
+				p.Dispose();
 			}
 		    
 			int i = 0;
@@ -400,6 +403,7 @@ public class ObleMex
 				} catch (Exception)
 				{
 				}
+				p.Dispose();
 			}
 		    
 			int i = 0;
@@ -578,6 +582,7 @@ public class ObleMex
 			} catch (Exception)
 			{
 			}
+			p.Dispose();
 			
 
 			int i = 0;
