@@ -260,18 +260,17 @@ public class ObleMex
 				myStartInfo.Arguments = HomeUnitParams;
 				myProcess.StartInfo =  myStartInfo;
 				//bring it up so we can grab the hwnd it next time if we need to				
-				var p = myProcess;
 				startup = true;
-				p.Start();
+				myProcess.Start();
 				try 
 				{
 					// WaitForInputIdle throws for processes without a message loop or that have
 					// already exited. The launch still counts, so the exception is ignored.
-					p.WaitForInputIdle(); 	
+					myProcess.WaitForInputIdle(); 	
 				} catch (Exception)
 				{
 				}
-				p.Dispose();
+				myProcess.Dispose();
 			} 
 
 			// Waits for the window at most 5 times, one second apart, then makes one last lookup.
@@ -309,15 +308,14 @@ public class ObleMex
 				myStartInfo.FileName = MMANAGERLOCATION;
 				myProcess.StartInfo =  myStartInfo;
 				//bring it up so we can grab the hwnd it next time if we need to				
-				var p = myProcess;
-				p.Start();
+				myProcess.Start();
 				try 
 				{
-					p.WaitForInputIdle(); 	
+					myProcess.WaitForInputIdle(); 	
 				} catch (Exception)
 				{
 				}
-				p.Dispose();
+				myProcess.Dispose();
 			}
 		    
 			int i = 0;
@@ -350,15 +348,14 @@ public class ObleMex
 				myStartInfo.FileName = appFullPath;
 				myProcess.StartInfo =  myStartInfo;
 				//bring it up so we can grab the hwnd it next time if we need to				
-				var p = myProcess;
-				p.Start();
+				myProcess.Start();
 				try 
 				{
-					p.WaitForInputIdle(); 	
+					myProcess.WaitForInputIdle(); 	
 				} catch (Exception)
 				{
 				}
-				p.Dispose();
+				myProcess.Dispose();
 			}
 		    
 			int i = 0;
@@ -395,15 +392,14 @@ public class ObleMex
 				myStartInfo.FileName = jabberLocation;
 				myProcess.StartInfo =  myStartInfo;
 				//bring it up so we can grab the hwnd it next time if we need to				
-				var p = myProcess;
-				p.Start();
+				myProcess.Start();
 				try 
 				{
-					p.WaitForInputIdle(); 	
+					myProcess.WaitForInputIdle(); 	
 				} catch (Exception)
 				{
 				}
-				p.Dispose();
+				myProcess.Dispose();
 			}
 		    
 			int i = 0;
@@ -574,15 +570,14 @@ public class ObleMex
 			myStartInfo.FileName = UPLOADMANAGERLOCATION;
 			myProcess.StartInfo =  myStartInfo;
 			//bring it up so we can grab the hwnd it next time if we need to				
-			var p = myProcess;
-			p.Start();
+			myProcess.Start();
 			try 
 			{
-				p.WaitForInputIdle(); 	
+				myProcess.WaitForInputIdle(); 	
 			} catch (Exception)
 			{
 			}
-			p.Dispose();
+			myProcess.Dispose();
 			
 
 			int i = 0;
