@@ -451,18 +451,15 @@ public class ObleMex
 		public item handleMsg(ref Message m)
 		{
 			item i = new item();
-				int msg = m.Msg;
-				switch (msg) 
+				switch (m.Msg) 
 				{
 					default:
 						break;
 					case WM_STRMSG:
 					{
-						SMSGSTRUCT s = new SMSGSTRUCT();
-						Type t = s.GetType();
 						// GetLParam copies the sender's data into a managed struct. lpData is
 						// decoded from ANSI.
-						s = (SMSGSTRUCT)m.GetLParam(t);
+						SMSGSTRUCT s = (SMSGSTRUCT)m.GetLParam(typeof(SMSGSTRUCT));
 
 						// Empty segments, such as from a doubled "&:", are dropped. Keys that are
 						// not listed below are ignored, and a repeated key keeps its last value.
@@ -491,7 +488,7 @@ public class ObleMex
 									i.Location = str.Split(new string[1]{"&="}, StringSplitOptions.RemoveEmptyEntries)[1];
 								break;
 								case "patientname":
-									i.PatientName = str.Split(new string[1]{"&="}, StringSplitOptions.RemoveEmptyEntries)[1];;
+									i.PatientName = str.Split(new string[1]{"&="}, StringSplitOptions.RemoveEmptyEntries)[1];
 								break;
 								case "keywords":
 									i.Tags = str.Split(new string[1]{"&="}, StringSplitOptions.RemoveEmptyEntries)[1];
@@ -645,7 +642,7 @@ public class ObleMex
 				s.cbData = len+1;
 				// SendMessage blocks until the target window has handled the message. This is what
 				// lets the struct's memory be freed right after the call.
-				Ret_Code = SendMessage((int)hWnd, WM_STRMSG, wParam, ref s);
+				Ret_Code = SendMessage(hWnd, WM_STRMSG, wParam, ref s);
 			}
 			return Ret_Code;
 		}
@@ -657,7 +654,7 @@ public class ObleMex
 			{
 				// Sends a message with plain integer parameters and returns 0 without sending when
 				// the handle is zero.
-				Ret_Code = SendMessage((int)hWnd, Msg, wParam, lParam);
+				Ret_Code = SendMessage(hWnd, Msg, wParam, lParam);
 			}
 			return Ret_Code;
 		}
@@ -667,5 +664,5 @@ public class ObleMex
 			return FindWindow(className, windowName);
 		}
 
-	}//end class RENLETO
+	}//end class ObleMex
 } //end namespace
