@@ -464,17 +464,17 @@ public class ObleMex
 						// Empty segments, such as from a doubled "&:", are dropped. Keys that are
 						// not listed below are ignored, and a repeated key keeps its last value.
 						string[] sArray = s.lpData.Split(new string[1]{"&:"}, StringSplitOptions.RemoveEmptyEntries);
-						string s3;
+						string protocol;
 						foreach (string str in sArray)
 						{
 							// With RemoveEmptyEntries, a pair with an empty value such as
 							// "notes&=" splits to one element. It is skipped, so its field stays
 							// unset.
 							if (str.Split(new string[1]{"&="}, StringSplitOptions.RemoveEmptyEntries).Length < 2) continue;
-							string sArrayArg = str.Split(new string[1]{"&="}, StringSplitOptions.RemoveEmptyEntries)[0];
+							string key = str.Split(new string[1]{"&="}, StringSplitOptions.RemoveEmptyEntries)[0];
 							// Keys are lower-cased, so "Description" and "FTPAddress" as sent by
 							// queueFile still match.
-							switch (sArrayArg.ToLower())
+							switch (key.ToLower())
 							{
 								case "idtype":
 									i.IDType = str.Split(new string[1]{"&="}, StringSplitOptions.RemoveEmptyEntries)[1];
@@ -515,10 +515,10 @@ public class ObleMex
 									i.FTPUsername = str.Split(new string[1]{"&="}, StringSplitOptions.RemoveEmptyEntries)[1];
 								break;
 								case "ftpprotocol":
-									s3 = str.Split(new string[1]{"&="}, StringSplitOptions.RemoveEmptyEntries)[1];
-									if (!string.IsNullOrEmpty(s3))
+									protocol = str.Split(new string[1]{"&="}, StringSplitOptions.RemoveEmptyEntries)[1];
+									if (!string.IsNullOrEmpty(protocol))
 									{
-										i.FTPProtocol = s3;
+										i.FTPProtocol = protocol;
 									}
 								break;
 								case "ftphome":
@@ -593,26 +593,26 @@ public class ObleMex
 			{
 				// These four pairs are always sent. The rest are appended only when they differ
 				// from "".
-				string logs = "idtype" + "&=" + IDType + "&:" + "id" + "&=" + ID + "&:" + "patientname" + "&=" + PatientName  + "&:" + "userid" + "&=" + UserID;
-				if (FileLocation != ""){ logs = logs + "&:filelocation&=" + FileLocation;}
-				if (Keywords != ""){ logs = logs + "&:keywords&=" + Keywords;}
-				if (Notes != "") { logs = logs + "&:notes&=" + Notes; }
-				if (Description != "") { logs = logs + "&:Description&=" + Description; }
+				string uploadParams = "idtype" + "&=" + IDType + "&:" + "id" + "&=" + ID + "&:" + "patientname" + "&=" + PatientName  + "&:" + "userid" + "&=" + UserID;
+				if (FileLocation != ""){ uploadParams = uploadParams + "&:filelocation&=" + FileLocation;}
+				if (Keywords != ""){ uploadParams = uploadParams + "&:keywords&=" + Keywords;}
+				if (Notes != "") { uploadParams = uploadParams + "&:notes&=" + Notes; }
+				if (Description != "") { uploadParams = uploadParams + "&:Description&=" + Description; }
 				// A null or empty upload type is sent as SONET. This is the only field with a
 				// default.
-				if (System.String.IsNullOrEmpty(UploadType)) { logs = logs + "&:uploadtype&=SONET"; }else{logs = logs + "&:uploadtype&=" + UploadType; }
-				if (FTPAddress != "") { logs = logs + "&:FTPAddress&=" + FTPAddress; }
-				if (FTPPort != "") { logs = logs + "&:FTPPort&=" + FTPPort; }
-				if (FTPUsername != "") { logs = logs + "&:FTPUsername&=" + FTPUsername; }
-				if (FTPProtocol != "") { logs = logs + "&:FTPProtocol&=" + FTPProtocol; }
-				if (FTPHome != "") { logs = logs + "&:FTPHome&=" + FTPHome; }
-				if (SFTPHome != "") { logs = logs + "&:SFTPHome&=" + SFTPHome; }
-				if (SFTPPPK != "") { logs = logs + "&:SFTPPPK&=" + SFTPPPK; }
-				if (FTPPassword != "") { logs = logs + "&:FTPPassword&=" + FTPPassword; }
-				if (SFTPPPKPassword != "") { logs = logs + "&:SFTPPPKPassword&=" + SFTPPPKPassword; }
-				if (FTPSHome != "") { logs = logs + "&:FTPSHome&=" + FTPSHome; }
-				if (FTPEnableSSL != "") { logs = logs + "&:FTPEnableSSL&=" + FTPEnableSSL; }
-				sendWindowsStringMessage(UPLOADMANAGER_HWND, 0, logs);
+				if (System.String.IsNullOrEmpty(UploadType)) { uploadParams = uploadParams + "&:uploadtype&=SONET"; }else{uploadParams = uploadParams + "&:uploadtype&=" + UploadType; }
+				if (FTPAddress != "") { uploadParams = uploadParams + "&:FTPAddress&=" + FTPAddress; }
+				if (FTPPort != "") { uploadParams = uploadParams + "&:FTPPort&=" + FTPPort; }
+				if (FTPUsername != "") { uploadParams = uploadParams + "&:FTPUsername&=" + FTPUsername; }
+				if (FTPProtocol != "") { uploadParams = uploadParams + "&:FTPProtocol&=" + FTPProtocol; }
+				if (FTPHome != "") { uploadParams = uploadParams + "&:FTPHome&=" + FTPHome; }
+				if (SFTPHome != "") { uploadParams = uploadParams + "&:SFTPHome&=" + SFTPHome; }
+				if (SFTPPPK != "") { uploadParams = uploadParams + "&:SFTPPPK&=" + SFTPPPK; }
+				if (FTPPassword != "") { uploadParams = uploadParams + "&:FTPPassword&=" + FTPPassword; }
+				if (SFTPPPKPassword != "") { uploadParams = uploadParams + "&:SFTPPPKPassword&=" + SFTPPPKPassword; }
+				if (FTPSHome != "") { uploadParams = uploadParams + "&:FTPSHome&=" + FTPSHome; }
+				if (FTPEnableSSL != "") { uploadParams = uploadParams + "&:FTPEnableSSL&=" + FTPEnableSSL; }
+				sendWindowsStringMessage(UPLOADMANAGER_HWND, 0, uploadParams);
 				return true;
 			}
 			
